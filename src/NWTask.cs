@@ -116,7 +116,7 @@ public class NWTask
       {
         m_log_file = args[argpos + 1];
         string t = m_log_file.ToLower();
-        if (t == "/logappend" || t == @"/view" || t == @"/inc" || t == @"/inc")
+        if (t == "/appendlog" || t == @"/view" || t == @"/over" || t == @"/inc")
         {
           throw e;
         }

@@ -142,18 +142,22 @@ namespace FiletoolsTaskRunner
     }
 
     /// <summary>
-    /// Echoes lines appended after the file is opened, polling every 100 ms. FileShare.ReadWrite
-    /// lets the plugin keep writing meanwhile.
+    /// Echoes the lines of the new, empty temp log as they are written, polling every 100 ms, and
+    /// reads once more after l_continue_tailing is cleared. FileShare.ReadWrite lets the plugin
+    /// keep writing meanwhile.
     /// </summary>
     static void Tail(string filepath)
     {
       using (var fs = new FileStream(filepath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
       using (var sr = new StreamReader(fs))
       {
-        long lastMaxOffset = sr.BaseStream.Length;
+        // From the start, since the plugin may write before this thread opens the file.
+        long lastMaxOffset = 0;
 
-        while (l_continue_tailing)
+        bool tailing = true;
+        while (tailing)
         {
+          tailing = l_continue_tailing;
           System.Threading.Thread.Sleep(100);
 
           /* If the length of the file is same as the last time we checked, do nothing */
