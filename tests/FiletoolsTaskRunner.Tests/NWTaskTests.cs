@@ -4,7 +4,7 @@ using Xunit;
 
 public class NWTaskTests
 {
-  private static string MakeList(string text)
+  internal static string MakeList(string text)
   {
     string list = Path.Combine(Directory.CreateTempSubdirectory().FullName, "list.txt");
     File.WriteAllText(list, text);

@@ -24,17 +24,10 @@ public class ProgramTests
     return output.ToString();
   }
 
-  private static string MakeList()
-  {
-    string list = Path.Combine(Directory.CreateTempSubdirectory().FullName, "list.txt");
-    File.WriteAllText(list, "a.dwg\n");
-    return list;
-  }
-
   [Fact]
   public void RunsThePluginWithTheArgumentsAsTypedAndItsLog()
   {
-    string list = MakeList();
+    string list = NWTaskTests.MakeList("a.dwg\n");
     string log = Path.Combine(Path.GetDirectoryName(list), "run.log");
     string[] args = { "/i", list, "/of", "out.nwd", "/log", log, "/appendlog", "/view", "/inc", "/version", "2024" };
     Run(args);
@@ -44,7 +37,7 @@ public class ProgramTests
   [Fact]
   public void WithoutLogEchoesATemporaryLogAndDeletesIt()
   {
-    string list = MakeList();
+    string list = NWTaskTests.MakeList("a.dwg\n");
     string output = Run("/i", list, "/od", "out_dir", "/inc");
     string prefix = "BatchUtility.Plugin.Navisworks /i " + list + " /od out_dir /log ";
     Assert.StartsWith(prefix, output);
@@ -57,7 +50,7 @@ public class ProgramTests
   {
     string usage = Run();
     Assert.StartsWith("Usage: FileToolsTaskRunner.exe /i <input list file> [/of <output file>|/od <output directory>|/osd]", usage);
-    Assert.Equal(usage, Run("/i", MakeList(), "/lang", "fr-FR"));
+    Assert.Equal(usage, Run("/i", NWTaskTests.MakeList("a.dwg\n"), "/lang", "fr-FR"));
   }
 
   [Fact]
