@@ -72,8 +72,8 @@ namespace FiletoolsTaskRunner
       CNameParser name_parser = new CNameParser();
       // A missing name file throws here, and a key missing from it throws KeyNotFoundException in
       // the Format below.
-      string text_log_filename = File.ReadAllText(log_name_file);
-      Dictionary<string, string> LogNames = name_parser.Read(text_log_filename);
+      string log_names_text = File.ReadAllText(log_name_file);
+      Dictionary<string, string> LogNames = name_parser.Read(log_names_text);
 
       //
       // Work out usage if required.
