@@ -158,7 +158,7 @@ namespace FiletoolsTaskRunner
         while (tailing)
         {
           tailing = l_continue_tailing;
-          System.Threading.Thread.Sleep(100);
+          Thread.Sleep(100);
 
           /* If the length of the file is same as the last time we checked, do nothing */
           if (sr.BaseStream.Length == lastMaxOffset)
