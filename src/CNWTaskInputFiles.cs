@@ -45,9 +45,7 @@ public class CNWTaskInputFiles
         //
         foreach (FileInfo fi in fs.Get(dir, "*.nwc"))
         {
-          // FullName is rooted, so Path.Combine returns it unchanged and the list holds
-          // lower-cased full paths.
-          good_nwcs.Add(Path.Combine(fi.DirectoryName, fi.FullName).ToLower());
+          good_nwcs.Add(fi.FullName.ToLower());
         }
         //
         // Find all files.
