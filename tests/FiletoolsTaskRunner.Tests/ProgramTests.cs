@@ -3,7 +3,7 @@ using System.IO;
 using Xunit;
 
 //
-// Jobs 1 to 4: the program's own entry point, as a user starts it. Kept in one class, since each
+// The program's own entry point, as a user starts it. Kept in one class, since each
 // test swaps Console.Out.
 //
 public class ProgramTests
