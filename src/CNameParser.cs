@@ -31,7 +31,7 @@ class CNameParser
     //
     // We allow spaces before and after the tokens.
     //
-    foreach( Match MT in Regex.Matches( text, @"(?<!\{)\s*\n([A-Za-z0-9_]+)\s*?\=\s*?\n(.*)\n" ,RegexOptions.Multiline))
+    foreach( Match MT in Regex.Matches( text, @"(?<!\{\s*)^([A-Za-z0-9_]+)\s*?\=\s*?\n(.*)\n" ,RegexOptions.Multiline))
     {
       // Add tag to results.
       results.Add(MT.Groups[1].Value,MT.Groups[2].Value);

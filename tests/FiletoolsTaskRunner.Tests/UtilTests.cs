@@ -101,9 +101,11 @@ public class UtilTests
   [Fact]
   public void NameFileHoldsSingleLineValuesAndBlocks()
   {
-    string text = "// messages\n\nkey=\nvalue one\n\nblock={\nline 1\nline 2\n}\n\nempty={\n}\n";
+    string text = "first=\n1\nsecond=\n2\n// messages\n\nkey=\nvalue one\n\nblock={\nline 1\nline 2\n}\n\nempty={\n}\n";
     Dictionary<string, string> names = new CNameParser().Read(text.Replace("\n", "\r\n"));
-    Assert.Equal(3, names.Count);
+    Assert.Equal(5, names.Count);
+    Assert.Equal("1", names["first"]);
+    Assert.Equal("2", names["second"]);
     Assert.Equal("value one", names["key"]);
     Assert.Equal("line 1\r\nline 2", names["block"]);
     Assert.Equal("", names["empty"]);
