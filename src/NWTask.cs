@@ -278,6 +278,10 @@ public class NWTask
   public override bool Equals(object bo)
   {
     NWTask another = (bo as NWTask);
+    if (another is null)
+    {
+      return false;
+    }
     if (another.m_output_type != m_output_type ||
       another.m_overwrite_log != m_overwrite_log ||
       another.m_overwrite_output != m_overwrite_output ||
@@ -301,11 +305,11 @@ public class NWTask
   
   public static bool operator ==(NWTask a, NWTask b)
   {
-    return a.Equals(b);
+    return object.Equals(a, b);
   }
   
   public static bool operator !=(NWTask a, NWTask b)
   {
-    return (!a.Equals(b));
+    return (!object.Equals(a, b));
   }
 }

@@ -60,5 +60,7 @@ public class NWTaskTests
     Assert.True(read_back == task);
     read_back.m_input_files.Reverse();
     Assert.True(read_back != task);
+    Assert.False(task == null);
+    Assert.False(task.Equals("run.log"));
   }
 }
