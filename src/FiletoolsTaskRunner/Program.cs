@@ -12,8 +12,8 @@ namespace FiletoolsTaskRunner
   class Program
   {
     /// <summary>
-    /// Set before the tail thread starts and cleared after the plugin returns, which ends Tail's
-    /// loop.
+    /// Set before the tail thread starts and cleared after the plugin returns or throws, which ends
+    /// Tail's loop.
     /// </summary>
     static bool l_continue_tailing;
 
@@ -126,18 +126,23 @@ namespace FiletoolsTaskRunner
         tail_thread.Start();
       }
 
-      using (var naApp = new NavisworksApplication())
+      try
       {
-        // Blocks until the plugin finishes.
-        naApp.ExecuteAddInPlugin("BatchUtility.Plugin.Navisworks", args);
+        using (var naApp = new NavisworksApplication())
+        {
+          // Blocks until the plugin finishes.
+          naApp.ExecuteAddInPlugin("BatchUtility.Plugin.Navisworks", args);
+        }
       }
-
-      if (!string.IsNullOrEmpty(temp_log_file))
+      finally
       {
-        l_continue_tailing = false;
-        tail_thread.Join();
-        // Only the temp log is deleted; a log named by the user is kept.
-        File.Delete(temp_log_file);
+        if (!string.IsNullOrEmpty(temp_log_file))
+        {
+          l_continue_tailing = false;
+          tail_thread.Join();
+          // Only the temp log is deleted; a log named by the user is kept.
+          File.Delete(temp_log_file);
+        }
       }
     }
 
